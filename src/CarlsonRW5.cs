@@ -104,9 +104,8 @@ namespace Apps.GNSSKonverter
                     string[] items = line.Split(',');
                     string visinaAntene = GetRW5Value(items, "L1");
                     // Accepts the L1 value only when it ends in 'm' after a digit, e.g. "2.000m"
-                    // gives 2.0. A one-character value such as "m" would index before the start
-                    // and throw here.
-                    if (!String.IsNullOrEmpty(visinaAntene) && visinaAntene[visinaAntene.Length - 1] == 'm' && Char.IsDigit(visinaAntene[visinaAntene.Length - 2]))
+                    // gives 2.0. A value shorter than two characters leaves the offset at 0.
+                    if (!String.IsNullOrEmpty(visinaAntene) && visinaAntene.Length >= 2 && visinaAntene[visinaAntene.Length - 1] == 'm' && Char.IsDigit(visinaAntene[visinaAntene.Length - 2]))
                     {
                         visinaAntene = visinaAntene.Substring(0, visinaAntene.Length - 1);
                         outOdbitakAntene = Misc.ParseDoubleSaDecSep(visinaAntene, ".");
@@ -234,10 +233,9 @@ namespace Apps.GNSSKonverter
                         }
                         if (line.StartsWith("--") && line.IndexOf(" Valid Readings") > 0)
                         {
-                            // Handles the form "--0012 Valid Readings" by stripping the dashes and
-                            // leading zeros, giving 12. All zeros leaves an empty string, which
-                            // does not parse, so the count is left unchanged.
-                            string strBrojEpoha = line.Substring(2, line.IndexOf(" Valid Readings") - 2).TrimStart('0');
+                            // Handles the form "--0012 Valid Readings" by stripping the dashes, giving
+                            // 12; "--0000 Valid Readings" gives 0.
+                            string strBrojEpoha = line.Substring(2, line.IndexOf(" Valid Readings") - 2);
                             int brEpoha;
                             if (Int32.TryParse(strBrojEpoha, out brEpoha))
                                 t.BrojEpoha = brEpoha;
@@ -246,10 +244,9 @@ namespace Apps.GNSSKonverter
                         if (line.StartsWith("--HRMS Avg: "))
                         {
                             string strHRMS = line.Substring("--HRMS Avg: ".Length);
-                            // Keeps the text up to the first space, e.g. "0.012 m" gives 0.012.
-                            // Without a space, IndexOf returns -1 and Substring throws, which
-                            // clears the validity flag.
-                            strHRMS = strHRMS.Substring(0, strHRMS.IndexOf(" ")).Trim();
+                            // Keeps the text up to the first space, or all of it where there is
+                            // none, e.g. "0.012 m" and "0.012" both give 0.012.
+                            strHRMS = strHRMS.Split(' ')[0].Trim();
                             t.HRMS = Misc.ParseDoubleSaDecSep(strHRMS, ".");
                             continue;
                         }

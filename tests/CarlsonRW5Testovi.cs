@@ -121,6 +121,23 @@ namespace Apps.GNSSKonverter.Testovi
         }
 
         [Fact]
+        public void NeobicniRetciNeRusePretvorbu()
+        {
+            // L1 of one character, HRMS Avg with nothing after the value, and an all-zero count.
+            List<string> dijalozi;
+            string[] retci = Pretvori(
+                "--SurvCE Version 6.09\n" +
+                "--Antenna Type: [PROBNA ANTENA],RA0.0785m,L1m,L20.0629m\n" +
+                "GPS,PN1,LA45.2313,LN15.5829,EL125.3000,--MEDJA\n" +
+                "G0,05/04/2026 10:00:00,Base ID read at rover: 1\n" +
+                "--0000 Valid Readings\n" +
+                "--HRMS Avg: 0.012\n", false, out dijalozi);
+            Assert.Equal("Odbitak antene: 0.000", retci[0]);
+            Assert.EndsWith(";0;0.012", retci[1]);
+            Assert.Empty(dijalozi);
+        }
+
+        [Fact]
         public void PretvoriBezLicenceOdbija()
         {
             Assert.StartsWith("Greška", Assert.Single(Klikni("Pretvori...")));
